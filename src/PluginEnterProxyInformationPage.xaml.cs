@@ -62,9 +62,9 @@ namespace TELTATRO.LicensingWpfKit
             this.mAuthenticationUsername.Text = username;
             this.mAuthenticationPassword.Password = password;
 
-            // The parsed value is not assigned to any control.
             bool saveProxyCreds = false;
             bool.TryParse(saveCredentials, out saveProxyCreds);
+            this.mAuthenticationSaveCredentials.IsChecked = saveProxyCreds;
         }
 
 
