@@ -25,7 +25,7 @@ namespace TELTATRO.Kits.Tests
             "<DigestMethod Algorithm=\"http://www.w3.org/2001/04/xmlenc#sha256\" /><DigestValue>AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=</DigestValue></Reference>" +
             "</SignedInfo><SignatureValue>AAAA</SignatureValue></Signature></LicenseKey>";
 
-        static int FreeLoopbackPort()
+        internal static int FreeLoopbackPort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -34,24 +34,11 @@ namespace TELTATRO.Kits.Tests
             return port;
         }
 
-        static System.Threading.Tasks.Task<AppActivation> Activate(string servicePath)
+        internal static System.Threading.Tasks.Task<AppActivation> Activate(string servicePath)
         {
             var client = new ActivationClient(servicePath, null);
             return client.ActivateProduct(UnsignedKey, "TTST", new UpdateVersion(new Version(2, 1, 0, 5)), "F1-F2", "host",
                 "", "ann@example.com", "Ann", "Lee", "", ActivationCode.CurrentActivationRequestVersion);
-        }
-
-        [Fact]
-        public async System.Threading.Tasks.Task StandInRefusesAnActivationRequest()
-        {
-            int port = FreeLoopbackPort();
-            using (new RefusingActivationService(port))
-            {
-                AppActivation answer = await Activate(string.Format("http://127.0.0.1:{0}", port));
-
-                Assert.Equal(ActivationStatusCode.ActivationCodeInvalid, answer.Status);
-                Assert.Null(answer.ActivationCode);
-            }
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using TELTATRO.ActivationCommonKit;
 using TELTATRO.CoreKit;
 using TELTATRO.LicensingKit;
+using TELTATRO.Stubs.ActivationService;
 using Xunit;
 
 namespace TELTATRO.Kits.Tests
@@ -17,9 +18,28 @@ namespace TELTATRO.Kits.Tests
             mFolder.Dispose();
         }
 
-        LicenseController NewController()
+        LicenseController NewController(string servicePath = "http://127.0.0.1:1/")
         {
-            return new LicenseController(mFolder.Path, "TTST", "Demo", new Version(2, 1), 30, "http://127.0.0.1:1/");
+            return new LicenseController(mFolder.Path, "TTST", "Demo", new Version(2, 1), 30, servicePath);
+        }
+
+        /// <summary>
+        /// The Internet road of the activation pages, against the stand-in service.
+        /// </summary>
+        [Fact]
+        public async System.Threading.Tasks.Task InternetActivationIsRefusedByTheStandIn()
+        {
+            int port = ActivationCommonKitTests.FreeLoopbackPort();
+            using (new RefusingActivationService(port))
+            {
+                LicenseController controller = NewController(string.Format("http://127.0.0.1:{0}", port));
+                AppActivation answer = await ActivationCommonKitTests.Activate(controller.ServiceClient.Path);
+
+                Assert.Equal(ActivationStatusCode.ActivationCodeInvalid, answer.Status);
+                Assert.Null(answer.ActivationCode);
+                Assert.Contains("refused", controller.GetActivationErrorMessage(answer.Status));
+                Assert.False(controller.IsActivated);
+            }
         }
 
         [Fact]
