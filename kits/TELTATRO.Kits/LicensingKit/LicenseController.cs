@@ -265,17 +265,7 @@ namespace TELTATRO.LicensingKit
         /// </summary>
         public bool VerifyActivationCodeOffline(string activationCodeXml, string licenseKeyXml, string fingerprint, string email, string productCode, int major, int minor)
         {
-            XmlElement code = ActivationCode.Read(activationCodeXml);
-            XmlElement key = LicenseKey.Read(licenseKeyXml);
-
-            return code != null && key != null
-                && key.GetAttribute("Product") == productCode
-                && code.GetAttribute("Product") == productCode
-                && code.GetAttribute("Serial") == key.GetAttribute("Serial")
-                && code.GetAttribute("Fingerprint") == fingerprint
-                && string.Equals(code.GetAttribute("Email"), email, StringComparison.OrdinalIgnoreCase)
-                && code.GetAttribute("Major") == major.ToString(CultureInfo.InvariantCulture)
-                && code.GetAttribute("Minor") == minor.ToString(CultureInfo.InvariantCulture);
+            return IsCodeFor(ActivationCode.Read(activationCodeXml), licenseKeyXml, fingerprint, email, productCode, major, minor);
         }
 
         public string GetActivationErrorMessage(ActivationStatusCode status)
@@ -323,8 +313,25 @@ namespace TELTATRO.LicensingKit
         {
             XmlElement code = ActivationCode.Read(DataFile.ActivationCodeXml);
             string email = DataFile.EmailAddress ?? code?.GetAttribute("Email");
-            return code != null && VerifyActivationCodeOffline(DataFile.ActivationCodeXml, DataFile.LicenseKey, MachineFingerprint, email, ProductCode, Version.Major, Version.Minor)
-                ? code : null;
+            return IsCodeFor(code, DataFile.LicenseKey, MachineFingerprint, email, ProductCode, Version.Major, Version.Minor) ? code : null;
+        }
+
+        /// <summary>
+        /// True when the code (already read with its signature checked; null for none) is for this
+        /// key, machine, email, product and version, and the key is the vendor's too.
+        /// </summary>
+        static bool IsCodeFor(XmlElement code, string licenseKeyXml, string fingerprint, string email, string productCode, int major, int minor)
+        {
+            XmlElement key = LicenseKey.Read(licenseKeyXml);
+
+            return code != null && key != null
+                && key.GetAttribute("Product") == productCode
+                && code.GetAttribute("Product") == productCode
+                && code.GetAttribute("Serial") == key.GetAttribute("Serial")
+                && code.GetAttribute("Fingerprint") == fingerprint
+                && string.Equals(code.GetAttribute("Email"), email, StringComparison.OrdinalIgnoreCase)
+                && code.GetAttribute("Major") == major.ToString(CultureInfo.InvariantCulture)
+                && code.GetAttribute("Minor") == minor.ToString(CultureInfo.InvariantCulture);
         }
 
         internal static string ComputeFingerprint(string machineIdentity)

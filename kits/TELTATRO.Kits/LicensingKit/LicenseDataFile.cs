@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using TELTATRO.CoreKit;
 using TELTATRO.XmlKit;
 
@@ -15,7 +17,8 @@ namespace TELTATRO.LicensingKit
         /// </summary>
         internal const string InTrialName = "InTrial";
 
-        static readonly string[] smBagKeys = { "LicenseKey", "EmailAddress", "FirstName", "LastName", InTrialName };
+        static readonly Dictionary<string, string> smBagKeys = new[] { "LicenseKey", "EmailAddress", "FirstName", "LastName", InTrialName }
+            .ToDictionary(key => key);
 
         internal LicenseDataFile(IUrl sourceUrl)
             : base(sourceUrl)
@@ -87,16 +90,7 @@ namespace TELTATRO.LicensingKit
         /// </summary>
         public void SetFromPropertyBag(PropertyBag bag)
         {
-            foreach (string key in smBagKeys)
-            {
-                string value = bag.GetString(key);
-                if (value != null)
-                {
-                    SetValue(key, value);
-                }
-            }
-
-            Save();
+            SetFromBagAndSave(bag, smBagKeys);
         }
     }
 
@@ -122,18 +116,9 @@ namespace TELTATRO.LicensingKit
         /// Stores each mapped bag entry under its attribute name (entries the bag lacks stay as
         /// they were) and writes the store.
         /// </summary>
-        public void Set(PropertyBag bag, System.Collections.Generic.Dictionary<string, string> bagKeyToName)
+        public void Set(PropertyBag bag, Dictionary<string, string> bagKeyToName)
         {
-            foreach (var pair in bagKeyToName)
-            {
-                string value = bag.GetString(pair.Key);
-                if (value != null)
-                {
-                    SetValue(pair.Value, value);
-                }
-            }
-
-            Save();
+            SetFromBagAndSave(bag, bagKeyToName);
         }
     }
 

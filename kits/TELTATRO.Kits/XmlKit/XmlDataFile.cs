@@ -84,6 +84,24 @@ namespace TELTATRO.XmlKit
             IsDirty = true;
         }
 
+        /// <summary>
+        /// Stores each mapped bag entry under its name (entries the bag lacks stay as they were)
+        /// and writes the file.
+        /// </summary>
+        protected void SetFromBagAndSave(PropertyBag bag, IEnumerable<KeyValuePair<string, string>> bagKeyToName)
+        {
+            foreach (KeyValuePair<string, string> pair in bagKeyToName)
+            {
+                string value = bag.GetString(pair.Key);
+                if (value != null)
+                {
+                    SetValue(pair.Value, value);
+                }
+            }
+
+            Save();
+        }
+
         protected bool GetBoolean(string name)
         {
             return bool.TryParse(GetValue(name), out bool value) && value;
