@@ -271,7 +271,7 @@ namespace TELTATRO.LicensingWpfKit
         {
             // The URI is handed to the shell, so mailto and https links open in the default mail
             // client or browser. Marking it handled stops WPF's own navigation.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
         #endregion

@@ -166,7 +166,7 @@ namespace TELTATRO.LicensingWpfKit
         {
             // Opens the URI with the shell's default handler. Marking the event handled stops
             // further navigation processing.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
     }
