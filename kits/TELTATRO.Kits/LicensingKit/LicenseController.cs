@@ -307,13 +307,13 @@ namespace TELTATRO.LicensingKit
 
         /// <summary>
         /// The stored activation code when it verifies for the stored key, this machine, the
-        /// product and its version, and for the stored email once one is stored.
+        /// product and its version. Its email was checked when it was received or typed, so it is
+        /// held to its own.
         /// </summary>
         XmlElement ReadStoredCode()
         {
             XmlElement code = ActivationCode.Read(DataFile.ActivationCodeXml);
-            string email = DataFile.EmailAddress ?? code?.GetAttribute("Email");
-            return IsCodeFor(code, DataFile.LicenseKey, MachineFingerprint, email, ProductCode, Version.Major, Version.Minor) ? code : null;
+            return IsCodeFor(code, DataFile.LicenseKey, MachineFingerprint, code?.GetAttribute("Email"), ProductCode, Version.Major, Version.Minor) ? code : null;
         }
 
         /// <summary>

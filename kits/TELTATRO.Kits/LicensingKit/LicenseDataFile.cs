@@ -61,11 +61,6 @@ namespace TELTATRO.LicensingKit
             set { SetDate("ActivationDate", value); }
         }
 
-        internal string EmailAddress
-        {
-            get { return GetValue("EmailAddress"); }
-        }
-
         internal DateTime? LastActivation
         {
             get { return GetDate("LastActivation"); }
