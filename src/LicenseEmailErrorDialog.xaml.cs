@@ -105,7 +105,7 @@ namespace TELTATRO.LicensingWpfKit
 					// The whole model is sent as JSON, encoded as UTF-16 through Encoding.Unicode.
 					var content = new StringContent(JsonConvert.SerializeObject(mModel), System.Text.Encoding.Unicode, "application/json");
 
-					using (var response = await client.PostAsync(serviceUrl + "/api/ReportError", content))
+					using (var response = await client.PostAsync(serviceUrl + "api/ReportError", content))
 					{
 						if (response.IsSuccessStatusCode)
 						{
