@@ -53,7 +53,7 @@ namespace TELTATRO.LicensingWpfKit
 		#region WpfDialog Override
 		protected override void InitializeStrings()
 		{
-			this.Title = S.Get(288, "Activation/Licensing Error"); ;
+			this.Title = S.Get(288, "Activation/Licensing Error");
 			this.ContactUsEmailBlock.Text = S.Get(308, "If you continue to have issues with your product key or activation, please contact Northwind Tools Support at licensing@northwind.example or click the email button below.");
 			this.EmailActivation.Content = S.Get(290, "Email Activation Information");
 			this.ContactUsPhoneBlock.Text = S.Get(309, "If you are unable to email us for any reason, please contact Northwind Tools via phone: +1-555-010-0199.");
@@ -103,7 +103,7 @@ namespace TELTATRO.LicensingWpfKit
 				var response = dialog.ShowDialog();
 				// A true result from the email dialog also closes this one. Its Close button
 				// returns false, which keeps this dialog open for another try.
-				if (response != null && response == true)
+				if (response == true)
 				{
 					this.DialogResult = true;
 				}

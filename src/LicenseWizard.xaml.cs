@@ -200,8 +200,8 @@ namespace TELTATRO.LicensingWpfKit {
 
         private void InitializePropertyBag() {
             mBag = new PropertyBag(DialogPropertyPath.Delimiter);
-            mBag["ProductKey"] = (object)GlobalVariables.ProgramTitle;
-            mBag["ActivationMethod"] = (object)"Internet";
+            mBag["ProductKey"] = GlobalVariables.ProgramTitle;
+            mBag["ActivationMethod"] = "Internet";
             TELTATRO.XmlKit.ProxyDataFile proxyFile = new TELTATRO.XmlKit.ProxyDataFile();
             // Proxy fields are prefilled only when the proxy file exists and has a proxy enabled;
             // credentials are added only when authentication is on.

@@ -188,13 +188,11 @@ namespace TELTATRO.LicensingWpfKit
 				// Get version
 				UpdateVersion version = new UpdateVersion(WizardDialog.LicenseController.Version);
 
-				// The bag key is "UseProxyConnection" even though the local variable is named for
-				// credentials.
-				bool useProxyCredentials = WizardDialog.Bag.GetBoolean("UseProxyConnection", false);
+				bool useProxyConnection = WizardDialog.Bag.GetBoolean("UseProxyConnection", false);
 				WebProxy proxy = null;
 
 				// Create the proxy used by the activation client, if requested
-				if (useProxyCredentials)
+				if (useProxyConnection)
 				{
 					string proxyAddress = WizardDialog.Bag.GetString("ProxyAddress");
 					string port = WizardDialog.Bag.GetString("ProxyPort");

@@ -254,7 +254,7 @@ namespace TELTATRO.LicensingWpfKit
             {
                 // The cast is guarded so an unexpected NewValue leaves focusGotten null, which is
                 // treated as losing focus.
-                focusGotten = (bool)((DependencyPropertyChangedEventArgs)e).NewValue;
+                focusGotten = (bool)e.NewValue;
             }
             catch { }
 

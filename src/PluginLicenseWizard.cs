@@ -340,7 +340,7 @@ namespace TELTATRO.LicensingWpfKit
 
             InitializePropertyBag();
            
-            var machineId = TELTATRO.LicensingKit.LicenseController.MachineFingerprint;
+            _ = TELTATRO.LicensingKit.LicenseController.MachineFingerprint;
 
             PluginActivationCompletePage activationPage;
 

@@ -9,7 +9,7 @@ namespace TELTATRO.LicensingWpfKit
 {
 	public class WpfLicenseUIController : ILicenseUIController
 	{
-		#region IDialogController Members
+		#region ILicenseUIController Members
 
 		public ILicenseController Controller
 		{
